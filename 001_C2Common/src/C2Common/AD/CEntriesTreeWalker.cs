@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.DirectoryServices;
+
+namespace C2Common.AD
+{
+	/// <summary>
+	/// Walks a directory entry and, depth first, every DN listed in its member attribute, by way of
+	/// the global catalog.
+	/// </summary>
+	public class CEntriesTreeWalker : IDisposable
+	{
+        private DirectoryEntry m_entryRoot;
+
+        #region constructors
+		public CEntriesTreeWalker(DirectoryEntry entryRoot)
+		{
+            m_entryRoot = entryRoot;
+        }
+		#endregion // constructors
+
+
+        public void Proceed(Function<DirectoryEntry, bool> callback)
+        {
+            TraverseEntry(m_entryRoot, callback);
+        }
+
+        /// <summary>
+        /// Returns false as soon as the callback returns false, which stops the whole walk. Nested
+        /// groups that contain each other are not detected and recurse without end.
+        /// </summary>
+        private bool TraverseEntry(DirectoryEntry entry, Function<DirectoryEntry, bool> callback)
+        {
+            if (entry == null)
+            {
+                return true;
+            }
+            // call callback
+            if (callback != null
+                && !callback(entry))
+            {
+                return false;
+            }
+
+
+            CDirectoryEntry entry2 = new CDirectoryEntry(entry);
+            // group has children
+		    IEnumerable<string> members = entry2.GetPropertyValues<string>(EnumLdapPropertyNames.member);
+		    foreach (string member in members)
+		    {
+                // Child entries made here are never disposed; only the root is disposed by
+                // Dispose.
+                DirectoryEntry childEntry = new DirectoryEntry("GC://" + member);
+                if (!TraverseEntry(childEntry, callback))
+                {
+                    return false;
+                }
+            }
+
+
+            return true;
+        }
+
+        #region IDisposable Members
+
+        public void Dispose()
+        {
+            if (m_entryRoot != null)
+            {
+                m_entryRoot.Dispose();
+                m_entryRoot = null;
+            }
+        }
+
+        #endregion
+    }
+}

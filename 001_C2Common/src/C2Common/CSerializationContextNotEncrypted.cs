@@ -1,0 +1,10 @@
+namespace C2Common
+{
+	public class CSerializationContextNotEncrypted : ISerializationContext
+	{
+		public bool IsEncrypted()
+		{
+			return false;
+		}
+	}
+}
