@@ -16,7 +16,7 @@ namespace C2Common
     public delegate void Action<TArg1, TArg2>( TArg1 arg1, TArg2 arg2 ); // when (TArg2 == Exception)
 
     /// <summary>
-    /// Generic delegates that return a value and take zero to four arguments; the result type
+    /// Generic delegates that return a value and take zero to six arguments; the result type
     /// always comes last.
     /// </summary>
     public delegate TResult Function<TResult>(  );
@@ -32,5 +32,9 @@ namespace C2Common
     public delegate TResult Function<TArg1, TArg2, TArg3, TResult>(TArg1 arg1, TArg2 arg2, TArg3 arg3);
 
     public delegate TResult Function<TArg1, TArg2, TArg3, TArg4, TResult>(TArg1 arg1, TArg2 arg2, TArg3 arg3, TArg4 arg4);
+
+    public delegate TResult Function<TArg1, TArg2, TArg3, TArg4, TArg5, TResult>(TArg1 arg1, TArg2 arg2, TArg3 arg3, TArg4 arg4, TArg5 arg5);
+
+    public delegate TResult Function<TArg1, TArg2, TArg3, TArg4, TArg5, TArg6, TResult>(TArg1 arg1, TArg2 arg2, TArg3 arg3, TArg4 arg4, TArg5 arg5, TArg6 arg6);
 
 }

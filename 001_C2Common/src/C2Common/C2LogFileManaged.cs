@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Security.Principal;
 using System.Security.AccessControl;
+using C2Common.LogFile;
 
 namespace C2Common
 {
@@ -32,7 +33,7 @@ namespace C2Common
         public C2LogFileManaged(string strLogFileExtension) : this(strLogFileExtension, "Logs") { }
 
 
-        protected string GetFilePath()
+        protected override string GetFilePath()
         {
             return m_strLogFilePath;
         }
@@ -44,7 +45,7 @@ namespace C2Common
         }
 
 
-        public bool Open()
+        public override bool Open()
         {
             lock (m_objectLock)
             {

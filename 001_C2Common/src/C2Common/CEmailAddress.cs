@@ -42,9 +42,7 @@ namespace C2Common
 		
 		public override int GetHashCode()
 		{
-			// Hashes the exact text, while Equals ignores case, so two addresses that compare
-			// equal can hash differently in a dictionary.
-			return m_strEmail.GetHashCode();
+			return m_strEmail.ToLower().GetHashCode();
 		}
 
 

@@ -3,7 +3,7 @@ using System.CodeDom.Compiler;
 using System.Runtime.InteropServices;
 using System.Security.Principal;
 using System.Security.Permissions;
-using CObjIdl;
+using static C2Interop.CObjIdl;
 
 namespace C2Interop
 {

@@ -36,9 +36,9 @@ namespace C2Common.AD
 
             if (objData is Int32 || objData is Int64)
             {
-                // Unboxing with (int) only succeeds for Int32; an Int64 value throws
-                // InvalidCastException here instead of being converted.
-                return new ADValueInteger((int)objData);
+                // An Int64 value is converted; one outside the Int32 range throws
+                // OverflowException.
+                return new ADValueInteger(Convert.ToInt32(objData));
             }
 
             if (objData is object[])

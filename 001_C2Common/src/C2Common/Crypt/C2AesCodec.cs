@@ -47,7 +47,7 @@ namespace C2Common.Crypt
 
             if (initData.Length != 16)
             {
-                throw new Exception(string.Format("Invalid initialization data length. 16 bytes expected. 32 bytes expected, {0} bytes passed.", initData.Length));
+                throw new Exception(string.Format("Invalid initialization data length. 16 bytes expected, {0} bytes passed.", initData.Length));
             }
                         
             // The default block size of 128 bits matches the 16-byte IV requirement.

@@ -235,13 +235,13 @@ namespace C2Common.LogFile
 
 
 		/// <summary>
-		/// These are the two-character sequences backslash-r and backslash-n, because of the
-		/// verbatim strings; real control characters pass through.
+		/// Removes the carriage return and line feed characters, so that one message stays on one
+		/// log line.
 		/// </summary>
 		protected virtual string AdjustStringLine( string strLine )
 		{
-			string strNewLine = strLine.Replace( @"\r", "" );
-			strLine = strNewLine.Replace( @"\n", "" );
+			string strNewLine = strLine.Replace( "\r", "" );
+			strLine = strNewLine.Replace( "\n", "" );
 			return strLine;
 		}
 
@@ -303,7 +303,8 @@ namespace C2Common.LogFile
 					if( !File.Exists( file ) )
 						return false;
 
-					oFileStream = File.OpenRead( file );
+					// A writer holding the file refuses a second open for writing.
+					oFileStream = File.Open( file, FileMode.Open, FileAccess.ReadWrite );
 					oFileStream.Close();
 					return false;
 				}

@@ -122,8 +122,8 @@ namespace C2Common.LogFile
         {
             lock (m_objectLock)
             {
-                // IsOpen returns true only when another read attempt fails, so a file that can
-                // still be read is opened again.
+                // IsOpen returns true only when another open for writing fails, so a file that no
+                // writer holds is opened again.
                 if (m_file != null && IsOpen(m_file.FullName))
                 {
                     return; // opened already don't repeat it
@@ -172,7 +172,7 @@ namespace C2Common.LogFile
         }
 
         /// <summary>
-        /// Returns true only when this instance holds a writer and opening the file for reading
+        /// Returns true only when this instance holds a writer and opening the file for writing
         /// throws, taken as a sign that the file is locked by a writer.
         /// </summary>
         protected bool IsOpen(string strFilePath)
@@ -187,7 +187,7 @@ namespace C2Common.LogFile
                     }
 
                     // Any failure, including access denied, counts as open.
-                    FileStream fileStream = File.OpenRead(strFilePath);
+                    FileStream fileStream = File.Open(strFilePath, FileMode.Open, FileAccess.ReadWrite);
                     fileStream.Close();
                 }
                 catch

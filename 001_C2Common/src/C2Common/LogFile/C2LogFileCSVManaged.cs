@@ -219,8 +219,8 @@ namespace C2Common.LogFile
                 // Any earlier write error forces a new file, which clears the failed state.
                 bool bNewLogNeeded = m_bErrorsOccured;
 
-                // IsOpen is false for a file that can be read, so this also forces a new file
-                // whenever the current one is not locked.
+                // IsOpen is false for a file that can be opened for writing, so this also forces a
+                // new file whenever the current one is not locked.
                 if (string.IsNullOrEmpty(m_strLogFilePath) || !IsOpen(m_strLogFilePath)) //tool was not opened earlier
                 {
                     bNewLogNeeded = true;

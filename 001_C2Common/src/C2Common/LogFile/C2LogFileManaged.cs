@@ -47,7 +47,7 @@ namespace C2Common.LogFile
 		/// return path for log file. 
 		/// </summary>
 		/// <returns></returns>
-		protected string GetFilePath()
+		protected override string GetFilePath()
 		{
 			return m_strLogFilePath;
 		}
@@ -64,7 +64,7 @@ namespace C2Common.LogFile
         /// file is created or content is appended if it already exists. returns false on error
         /// </summary>
         /// <returns></returns>
-        public bool Open()
+        public override bool Open()
         {
             lock( m_objectLock )
             {
@@ -134,8 +134,8 @@ namespace C2Common.LogFile
 					return false;
 				}
 
-				// If the probe can read the file, it treats the log as not held open and does no
-				// rollover.
+				// If the probe can open the file for writing, it treats the log as not held open
+				// and does no rollover.
 				if( !IsOpen( m_strLogFilePath ) )
 				{
 					//still creating or never opened. no reset

@@ -60,4 +60,11 @@ namespace C2Common.LogFile
         /// </summary>
         EnumC2LogFileLevel LogLevel { get;}
     }
+
+    /// <summary>
+    /// An entry of a CSV log; its columns are its properties marked with DynamicPropertyAttribute.
+    /// </summary>
+    public interface ILogEntry
+    {
+    }
 }
