@@ -304,7 +304,7 @@ namespace C2Common.LogFile
 						return false;
 
 					// A writer holding the file refuses a second open for writing.
-					oFileStream = File.Open( file, FileMode.Open, FileAccess.ReadWrite );
+					oFileStream = File.Open( file, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite );
 					oFileStream.Close();
 					return false;
 				}

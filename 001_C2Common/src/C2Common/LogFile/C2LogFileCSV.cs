@@ -187,7 +187,7 @@ namespace C2Common.LogFile
                     }
 
                     // Any failure, including access denied, counts as open.
-                    FileStream fileStream = File.Open(strFilePath, FileMode.Open, FileAccess.ReadWrite);
+                    FileStream fileStream = File.Open(strFilePath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
                     fileStream.Close();
                 }
                 catch
