@@ -47,7 +47,7 @@ namespace C2Common.Tests
             protected override void EnsureLogFileManagerExists()
             {
                 if (m_pManager == null)
-                    m_pManager = new C2Common.C2LogFileManager(m_strFolder + "\\Logs", 10, 10);
+                    m_pManager = new C2Common.C2LogFileManager(m_strFolder + "\\Logs", 10, 30);
             }
         }
 
@@ -81,45 +81,40 @@ namespace C2Common.Tests
             }
         }
 
-        [Fact]
-        public void SecondOpenAppendsAndSizeLimitRollsOver()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void SecondOpenAppendsAndSizeLimitRollsOver(bool bOlderCopy)
         {
             using (TestFolder folder = new TestFolder())
             {
-                CFolderLog managed = new CFolderLog(folder.Path, 30);
-                C2LogFile log = managed;
+                C2LogFile log;
+                Func<bool> resetIfNecessary;
+                if (bOlderCopy)
+                {
+                    COldFolderLog older = new COldFolderLog(folder.Path);
+                    log = older;
+                    resetIfNecessary = older.ResetIfNecessary;
+                }
+                else
+                {
+                    CFolderLog newer = new CFolderLog(folder.Path, 30);
+                    log = newer;
+                    resetIfNecessary = newer.ResetIfNecessary;
+                }
+
                 Assert.True(log.Open());
                 log.LogInfoMessage("first");
                 Assert.True(log.Open());
-                log.LogInfoMessage("second, past the size limit");
+                log.LogErrorMessage("second, past the size limit");
                 Assert.False(log.ErrorsOccured());
 
-                Assert.True(managed.ResetIfNecessary());
+                Assert.True(resetIfNecessary());
                 log.LogInfoMessage("third");
-                Assert.False(managed.ResetIfNecessary());
+                Assert.False(resetIfNecessary());
                 log.Close();
 
-                Assert.Equal(new[] { "Info: first", "Info: second, past the size limit" }, File.ReadAllLines(folder.Combine("Logs", Today(1))));
-                Assert.Equal(new[] { "Info: third" }, File.ReadAllLines(folder.Combine("Logs", Today(2))));
-            }
-        }
-
-        [Fact]
-        public void OlderCopyOpensAppendsAndRollsOver()
-        {
-            using (TestFolder folder = new TestFolder())
-            {
-                COldFolderLog managed = new COldFolderLog(folder.Path);
-                C2LogFile log = managed;
-                Assert.True(log.Open());
-                log.LogInfoMessage("first");
-                Assert.True(log.Open());
-                log.LogErrorMessage("second");
-                Assert.True(managed.ResetIfNecessary());
-                log.LogInfoMessage("third");
-                log.Close();
-
-                Assert.Equal(new[] { "Info: first", "Error: second" }, File.ReadAllLines(folder.Combine("Logs", Today(1))));
+                Assert.Equal(new[] { "Info: first", "Error: second, past the size limit" }, File.ReadAllLines(folder.Combine("Logs", Today(1))));
                 Assert.Equal(new[] { "Info: third" }, File.ReadAllLines(folder.Combine("Logs", Today(2))));
             }
         }
