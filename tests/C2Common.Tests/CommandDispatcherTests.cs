@@ -35,14 +35,16 @@ namespace C2Common.Tests
                 });
             };
 
-            // The first task holds the queue while three more are attached one after another.
+            // The first task holds the queue while three more are attached one after another;
+            // each next caller starts once the previous one waits in Proceed, its task queued.
             List<Thread> callers = new List<Thread>();
             foreach (string strName in new[] { "A", "B", "C", "D" })
             {
                 Thread caller = new Thread(() => attach(strName, strName == "A"));
                 caller.Start();
                 callers.Add(caller);
-                Thread.Sleep(200);
+                while ((caller.ThreadState & (ThreadState.WaitSleepJoin | ThreadState.Stopped)) == 0)
+                    Thread.Sleep(1);
             }
             gate.Set();
             callers.ForEach(t => Assert.True(t.Join(5000)));
@@ -55,19 +57,27 @@ namespace C2Common.Tests
         }
 
         [Fact]
-        public void FunctionsReturnTheirResults()
-        {
-            C2CommandsDispatcher dispatcher = new C2CommandDispatchers<int>()[1];
-            Assert.Equal(42, dispatcher.Proceed((int a, int b) => a * b, 6, 7));
-            Assert.Equal("123456", dispatcher.Proceed((int a, int b, int c, int d, int e, int f) => string.Concat(a, b, c, d, e, f), 1, 2, 3, 4, 5, 6));
-        }
-
-        [Fact]
-        public void OneKeyGivesOneDispatcherAndTwoKeysTwo()
+        public void TaskOfAnotherKeyRunsWhileOneKeyIsHeld()
         {
             C2CommandDispatchers<string> dispatchers = new C2CommandDispatchers<string>();
-            Assert.Same(dispatchers["a"], dispatchers["a"]);
-            Assert.NotSame(dispatchers["a"], dispatchers["b"]);
+            ManualResetEvent gate = new ManualResetEvent(false);
+            Thread held = new Thread(() => dispatchers["a"].Proceed(() => gate.WaitOne()));
+            held.Start();
+            try
+            {
+                while ((held.ThreadState & (ThreadState.WaitSleepJoin | ThreadState.Stopped)) == 0)
+                    Thread.Sleep(1);
+                int iResult = 0;
+                Thread other = new Thread(() => iResult = dispatchers["b"].Proceed(() => 5));
+                other.Start();
+                Assert.True(other.Join(5000));
+                Assert.Equal(5, iResult);
+            }
+            finally
+            {
+                gate.Set();
+            }
+            Assert.True(held.Join(5000));
         }
 
         [Fact]

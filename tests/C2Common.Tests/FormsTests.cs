@@ -73,12 +73,12 @@ namespace C2Common.Tests
                 form.Close();
             }
 
-            Cursor.Current = Cursors.Default;
+            Cursor.Current = Cursors.Hand;
             using (new CWaitCursor())
             {
                 Assert.Equal(Cursors.WaitCursor, Cursor.Current);
             }
-            Assert.Equal(Cursors.Default, Cursor.Current);
+            Assert.Equal(Cursors.Hand, Cursor.Current);
         }
 
         [TypeConverter(typeof(CEnumPropertyGridConverter))]

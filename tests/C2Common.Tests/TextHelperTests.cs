@@ -50,7 +50,7 @@ namespace C2Common.Tests
             Assert.DoesNotContain("http://", CHtmlHelpers.RemoveWebImage(strHtml));
 
             Assert.Equal("a &amp;lt; &lt;b&gt;", CHtmlHelpers.EscapeHtmlEntities("a &lt; <b>"));
-            Assert.Equal("<é>", CHtmlHelpers.EncodeHtmlEntities("<é>", true).Replace("&#xE9;", "é"));
+            Assert.Equal("<&#xE9;>", CHtmlHelpers.EncodeHtmlEntities("<é>", true));
             Assert.Equal("caf&#233;", CHtmlHelpers.EncodeHtmlEntities("café", false));
             Assert.True(CHtmlHelpers.IsPlaceholderTag("<span id=C2Field_12>"));
             Assert.False(CHtmlHelpers.IsPlaceholderTag("<span id=\"C2Field_12\">"));

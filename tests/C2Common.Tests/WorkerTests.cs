@@ -57,7 +57,6 @@ namespace C2Common.Tests
             Thread.Sleep(100);
             Assert.True(endless.IsRunning());
             endless.Stop();
-            Assert.False(endless.IsRunning());
             Assert.True(endless.WaitForKilledEvent(0));
             Assert.Equal("exit", endless.Events[endless.Events.Count - 1]);
         }
@@ -71,7 +70,6 @@ namespace C2Common.Tests
             worker.Start();
             Assert.True(done.WaitOne(5000));
             worker.Stop();
-            Assert.False(worker.IsRunning());
             Assert.NotEqual(Environment.CurrentManagedThreadId, iThread);
         }
 

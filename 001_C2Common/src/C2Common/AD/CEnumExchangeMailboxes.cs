@@ -120,6 +120,7 @@ namespace C2Common.AD
 				searcher.PropertiesToLoad.Add("cn");
 				searcher.PropertiesToLoad.Add("objectCategory");
 				searcher.PropertiesToLoad.Add("distinguishedName");
+				searcher.PropertiesToLoad.Add("legacyExchangeDN");
 				searcher.PageSize = m_iPageSize;
 
 				string strFilter = string.Format("(&(|(memberOf={0})(primaryGroupID={1}))(|(&(objectCategory=person)(mail=*))(objectCategory=group)))", EscapeLdapFilterValue(strGroupDN), groupID);
@@ -180,6 +181,7 @@ namespace C2Common.AD
                 searcher.PropertiesToLoad.Add("cn");
                 searcher.PropertiesToLoad.Add("objectCategory");
                 searcher.PropertiesToLoad.Add("distinguishedName");
+                searcher.PropertiesToLoad.Add("legacyExchangeDN");
                 searcher.PageSize = m_iPageSize;
 
                 // The argument passed to Format is not used, since the pattern has no placeholder;
