@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Runtime.Serialization;
 using System.Security.Principal;
 using C2Common.AD;
 using C2Interop;
@@ -14,17 +12,6 @@ namespace C2Common.Tests
     /// </summary>
     public class DirectoryTests
     {
-        static T RoundTrip<T>(T value)
-        {
-            DataContractSerializer serializer = new DataContractSerializer(typeof(T));
-            using (MemoryStream stream = new MemoryStream())
-            {
-                serializer.WriteObject(stream, value);
-                stream.Position = 0;
-                return (T)serializer.ReadObject(stream);
-            }
-        }
-
         [Fact]
         public void DistinguishedNamesParseCompareAndNestWithoutAServer()
         {
@@ -38,7 +25,7 @@ namespace C2Common.Tests
             Assert.False(user.Equals(ou));
             Assert.True(ou.Equals(new CDistinguishedName("OU=Sales/EU,DC=corp,DC=example,DC=com")));
 
-            CDistinguishedName copy = RoundTrip(user);
+            CDistinguishedName copy = CObjectCloner<CDistinguishedName>.ProceedWcf(user);
             Assert.Equal(user.Value, copy.Value);
             Assert.True(copy.Equals(user));
         }
@@ -80,11 +67,11 @@ namespace C2Common.Tests
             Assert.False(ADValuesComparator.Compare(new ADValueInteger(5), name));
             Assert.False(ADValuesComparator.Compare(values, new ADPropertyCompareCriterion(new ADPropertyName("cn", ""), new ADValueString(), EnumComparsionType.typeEquals)));
 
-            ADPropertyCompareCriterion copy = RoundTrip(mail);
+            ADPropertyCompareCriterion copy = CObjectCloner<ADPropertyCompareCriterion>.ProceedWcf(mail);
             Assert.Equal(mail.ToString(), copy.ToString());
             Assert.IsType<ADValueString>(copy.PropertyValue);
-            Assert.Equal(new[] { 1, 2 }, RoundTrip(new ADValueInteger(new[] { 1, 2 })));
-            Assert.Equal(new byte[] { 1, 2 }, RoundTrip(new ADValueBinary(new byte[] { 1, 2 })).Data);
+            Assert.Equal(new[] { 1, 2 }, CObjectCloner<ADValueInteger>.ProceedWcf(new ADValueInteger(new[] { 1, 2 })));
+            Assert.Equal(new byte[] { 1, 2 }, CObjectCloner<ADValueBinary>.ProceedWcf(new ADValueBinary(new byte[] { 1, 2 })).Data);
         }
 
         [Fact]
