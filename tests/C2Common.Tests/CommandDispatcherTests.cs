@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using C2Common.Patterns;
 using Xunit;
 
 namespace C2Common.Tests
@@ -78,6 +79,16 @@ namespace C2Common.Tests
                 gate.Set();
             }
             Assert.True(held.Join(5000));
+        }
+
+        [Fact]
+        public void QueueGivesItemsBackInTheOrderTheyCame()
+        {
+            CQueuedCommandsQueueT<string> queue = new CQueuedCommandsQueueT<string>();
+            queue.Add("a");
+            queue.Add("b");
+            Assert.Equal("a", queue.PopItem());
+            Assert.Equal("b", queue.PopItem());
         }
 
         [Fact]

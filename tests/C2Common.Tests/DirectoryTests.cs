@@ -28,6 +28,10 @@ namespace C2Common.Tests
             CDistinguishedName copy = CObjectCloner<CDistinguishedName>.ProceedWcf(user);
             Assert.Equal(user.Value, copy.Value);
             Assert.True(copy.Equals(user));
+
+            copy.Value = "CN=Jones,OU=Sales/EU,DC=corp,DC=example,DC=com";
+            Assert.Equal(@"corp.example.com/Sales\/EU/Jones", copy.ToCanonicalName());
+            Assert.Equal("corp/u", new CDistinguishedName { Value = "CN=u,DC=corp" }.ToCanonicalName());
         }
 
         [Fact]

@@ -120,6 +120,21 @@ namespace C2Common.Tests
         }
 
         [Fact]
+        public void OpenFailsAgainWhileAnotherWriterHoldsTheFile()
+        {
+            using (TestFolder folder = new TestFolder())
+            {
+                Directory.CreateDirectory(folder.Combine("Logs"));
+                using (new FileStream(folder.Combine("Logs", Today(1)), FileMode.Create, FileAccess.Write, FileShare.None))
+                using (CFolderLog log = new CFolderLog(folder.Path))
+                {
+                    Assert.False(log.Open());
+                    Assert.False(log.Open());
+                }
+            }
+        }
+
+        [Fact]
         public void ManagerNumbersPrunesAndFindsFilesAgain()
         {
             using (TestFolder folder = new TestFolder())

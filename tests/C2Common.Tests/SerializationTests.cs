@@ -102,6 +102,7 @@ namespace C2Common.Tests
     public class CAccount : C2EncryptedBase
     {
         [C2Encrypted] public string Password = "";
+        [C2Encrypted("Pin", "PlainPin")] public string Pin;
         public string User = "";
         public int Logins;
 
@@ -160,6 +161,7 @@ namespace C2Common.Tests
             Assert.Equal("p4ssw0rd", loaded.Password);
             Assert.Equal("john", loaded.User);
             Assert.Equal(3, loaded.Logins);
+            Assert.Null(loaded.Pin);
             Assert.Equal("p4ssw0rd", CObjectCloner<CAccount>.Proceed(account).Password);
 
             C2EncryptedString text = new C2EncryptedString("hidden");
@@ -167,6 +169,11 @@ namespace C2Common.Tests
             Assert.False(Holds(encrypted, "hidden"));
             Assert.True(text == (C2EncryptedString)new BinaryFormatter().Deserialize(new MemoryStream(encrypted)));
             Assert.True(text == CObjectCloner<C2EncryptedString>.Proceed(text));
+            Assert.False(text.Equals("hidden"));
+
+            C2EncryptedString none = new C2EncryptedString(null);
+            Assert.Contains(none, new HashSet<C2EncryptedString> { none });
+            Assert.True(none.CompareTo(text) < 0);
         }
     }
 }

@@ -26,6 +26,8 @@ namespace C2Common.Tests
             Assert.True(email.Equals("JOHN.SMITH@EXAMPLE.COM"));
             Assert.True(email != new CEmailAddress("jane@example.com"));
             Assert.Single(new HashSet<CEmailAddress> { email, new CEmailAddress("john.smith@example.com") });
+            CEmailAddress none = null;
+            Assert.False(none == "john.smith@example.com" || "john.smith@example.com" == none);
 
             string[] aInvalid = { "", "john@", "@example.com", "a..b@example.com", "john@example", "john smith@example.com" };
             Assert.All(aInvalid, s => Assert.False(new CEmailAddress(s).IsValidFormat(), s));
@@ -47,6 +49,9 @@ namespace C2Common.Tests
 
             Assert.Equal(new[] { "http://web/a.png", "C:\\img\\b.png" }, CHtmlHelpers.ExtractAllImagesPath(strHtml));
             Assert.Contains("<img src=\"images/b.png\">", CHtmlHelpers.ReplaceImagesPathToRelative(strHtml.Replace('\\', '/'), "/images/"));
+            string strSameTwice = "<img src=\"b.png\"><img src=\"b.png\"><img src=\"x/b.png\">";
+            Assert.Equal("<img src=\"images/b.png\"><img src=\"images/b.png\"><img src=\"images/b.png\">", CHtmlHelpers.ReplaceImagesPathToRelative(strSameTwice, "images"));
+            Assert.Equal("<img src=\"/web/b.png\"><img src=\"/web/b.png\"><img src=\"/web/x/b.png\">", CHtmlHelpers.ReplaceImagesPathToAbsolute(strSameTwice, "/web/page.html"));
             Assert.DoesNotContain("http://", CHtmlHelpers.RemoveWebImage(strHtml));
 
             Assert.Equal("a &amp;lt; &lt;b&gt;", CHtmlHelpers.EscapeHtmlEntities("a &lt; <b>"));
@@ -116,6 +121,15 @@ namespace C2Common.Tests
             public override bool CanSeek { get { return false; } }
         }
 
+        /// <summary>
+        /// A stream whose reads return at most 100 bytes, as a network stream's may.
+        /// </summary>
+        class CShortReadStream : MemoryStream
+        {
+            public CShortReadStream(byte[] data) : base(data) { }
+            public override int Read(byte[] buffer, int offset, int count) { return base.Read(buffer, offset, Math.Min(count, 100)); }
+        }
+
         [Fact]
         public void StreamsAreCopiedToAndFromFiles()
         {
@@ -136,6 +150,7 @@ namespace C2Common.Tests
             Assert.Equal(data, target.ToArray());
             Assert.Equal(data, new MemoryStream(data).GetAsArray());
             Assert.Equal(data, new CForwardOnlyStream(data).GetAsArray());
+            Assert.Equal(data.Skip(10), new CShortReadStream(data) { Position = 10 }.GetAsArray());
         }
     }
 }

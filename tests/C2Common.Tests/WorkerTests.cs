@@ -94,6 +94,8 @@ namespace C2Common.Tests
             CAsynchronousCaller slow = new CAsynchronousCaller(p => { Thread.Sleep(5000); return 1; }, TimeSpan.FromMilliseconds(100));
             Assert.False(slow.Proceed(null));
             Assert.Null(slow.ReturnValue);
+
+            Assert.False(new CAsynchronousCaller(p => { throw new InvalidOperationException(); }, TimeSpan.FromSeconds(5)).Proceed(null));
         }
 
         [Fact]

@@ -50,7 +50,7 @@ namespace C2Common
             }
 
             /// <summary>
-            /// GetAllItems returns the tasks oldest first (PopItem would take the newest). A task
+            /// GetAllItems returns the tasks oldest first, the order PopItem takes them in. A task
             /// that throws hands its exception to its caller and the next task still runs.
             /// </summary>
             protected override void ProcessQueue()

@@ -152,8 +152,10 @@ namespace C2Common
                     {
                         m_FileWriter = m_file.AppendText();
                     }
-                    catch
+                    catch (Exception e)
                     {
+                        m_bErrorsOccured = true;
+                        m_strLastError = e.Message;
                         return false;
                     }
 

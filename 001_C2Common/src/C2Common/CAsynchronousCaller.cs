@@ -26,11 +26,17 @@ namespace C2Common
 		public object ReturnValue;
 
 		/// <summary>
+		/// Set when the action of the current call threw.
+		/// </summary>
+		private bool m_bFailed;
+
+		/// <summary>
 		/// Each call runs the action on a new thread; it returns true only if it finished within
-		/// the timeout.
+		/// the timeout without throwing.
 		/// </summary>
 		public bool Proceed( object param )
         {
+            m_bFailed = false;
             // The thread is created without an apartment state set.
             Thread t = new Thread(() => CallBack( param ));
 
@@ -38,7 +44,7 @@ namespace C2Common
 
             if (t.Join(m_timeout))
             {
-                return true;
+                return !m_bFailed;
             }
             else
             {
@@ -59,6 +65,11 @@ namespace C2Common
             }
             catch (ThreadAbortException)
             {}
+            catch (Exception)
+            {
+                // Caught here, as an exception left on this thread would end the process.
+                m_bFailed = true;
+            }
 		}
 	}
 }

@@ -205,14 +205,14 @@ namespace C2Common
 
 		public static bool operator ==(CEmailAddress email1, string email2)
 		{
-			// A null CEmailAddress on the left throws here, unlike the operator that takes two
+			// A null CEmailAddress equals only a null string, as with the operator that takes two
 			// addresses.
-			return email1.Equals(email2);
+			return ((object)email1 == null) ? (email2 == null) : email1.Equals(email2);
 		}
 
 		public static bool operator ==(string email1, CEmailAddress email2)
 		{
-			return email2.Equals(email1);
+			return ((object)email2 == null) ? (email1 == null) : email2.Equals(email1);
 		}
 
 		public static bool operator !=(CEmailAddress email1, string email2) 

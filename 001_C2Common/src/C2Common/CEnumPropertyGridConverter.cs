@@ -26,7 +26,14 @@ namespace C2Common
 		{
 			//Don't forget to capture the description attribute, otherwise, only
 			//the Enum's names are available.
-			FieldInfo fi = m_enumType.GetField(Enum.GetName(m_enumType, value));
+			string strName = Enum.GetName(m_enumType, value);
+			// A combination of flags or a value with no member has no field; it shows as ToString
+			// gives it.
+			if (strName == null)
+			{
+				return value.ToString();
+			}
+			FieldInfo fi = m_enumType.GetField(strName);
 			DescriptionAttribute dna = (DescriptionAttribute)Attribute.GetCustomAttribute(fi, typeof(DescriptionAttribute));
 
 			if (dna != null)

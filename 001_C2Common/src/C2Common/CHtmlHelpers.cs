@@ -196,13 +196,13 @@ namespace C2Common
             {
                 char chrText = strHtml[i];
                 // Every character up to '~' (0x7E), including control characters and '<', passes
-                // through unchanged. Each UTF-16 unit above it is encoded on its own. For example,
-                // 'é' (233) becomes "&#xE9;" or "&#233;".
+                // through unchanged. Each character above it is encoded on its own, a surrogate
+                // pair as one. For example, 'é' (233) becomes "&#xE9;" or "&#233;".
                 if (chrText <= '~')
                     bufSb.Append(chrText);
                 else
                 {
-                    int iCodeChar = (int)chrText;
+                    int iCodeChar = char.IsSurrogatePair(strHtml, i) ? char.ConvertToUtf32(strHtml, i++) : (int)chrText;
                     if (bHexHtmlEntities)
                         bufSb.AppendFormat("&#x{0};", iCodeChar.ToString("X"));
                     else
@@ -271,6 +271,8 @@ namespace C2Common
             if (null == mc || mc.Count <= 0)
                 return strHtml;
 
+            // How far the text has moved since the matches were found.
+            int iShift = 0;
             foreach (Match m in mc)
             {
                 string strSrc = m.Value;
@@ -283,9 +285,10 @@ namespace C2Common
                 strRelativePath = strRelativePath.Trim('\\', '/');
                 string strNewPath;
                 strNewPath = Path.Combine(strRelativePath, strFileName);
-                // string.Replace swaps every occurrence of this path text in the whole document,
-                // not only the matched attribute. Later matches search the updated text.
-                strHtml = strHtml.Replace(strSrc, strNewPath);
+                // Only the matched attribute is replaced, so a path that is already rewritten or
+                // that holds this one is left alone.
+                strHtml = strHtml.Remove(m.Index + iShift, m.Length).Insert(m.Index + iShift, strNewPath);
+                iShift += strNewPath.Length - m.Length;
             }
             return strHtml;
         }
@@ -301,6 +304,8 @@ namespace C2Common
             if (null == mc || mc.Count <= 0)
                 return strHtml;
 
+            // How far the text has moved since the matches were found.
+            int iShift = 0;
             foreach (Match m in mc)
             {
                 string strSrc = m.Value;
@@ -313,7 +318,8 @@ namespace C2Common
                 string strBasePath = Path.GetDirectoryName(strBaseUrl);
                 string strRelativePath = strSrc;
                 string strAbsolutePath = Path.Combine(strBasePath, strRelativePath);
-                strHtml = strHtml.Replace(m.Value, strAbsolutePath);
+                strHtml = strHtml.Remove(m.Index + iShift, m.Length).Insert(m.Index + iShift, strAbsolutePath);
+                iShift += strAbsolutePath.Length - m.Length;
             }
             return strHtml;
         }

@@ -119,6 +119,7 @@ namespace C2Common
                 m_stream.Seek(0, SeekOrigin.Begin);
                 
                 byte[] aHash = md5.ComputeHash(m_stream);
+                md5.Dispose();
                 
                 return new CObjectBinaryHash(aHash);    
             }

@@ -257,9 +257,11 @@ namespace C2Common
         {
             foreach (Screen screen in Screen.AllScreens)
             {
-                info.Bounds = new Rectangle(new Point(info.Bounds.X >= 0 ? info.Bounds.X : 0, info.Bounds.Y >= 0 ? info.Bounds.Y : 0), info.Bounds.Size);
-                if (screen.WorkingArea.Contains(info.Bounds))
+                // A place just past the screen's top or left edge is moved onto that screen.
+                Rectangle bounds = new Rectangle(new Point(Math.Max(info.Bounds.X, screen.WorkingArea.X), Math.Max(info.Bounds.Y, screen.WorkingArea.Y)), info.Bounds.Size);
+                if (screen.WorkingArea.Contains(bounds))
                 {
+                    info.Bounds = bounds;
                     return true;
                 }
             }

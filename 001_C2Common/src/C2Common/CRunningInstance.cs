@@ -54,7 +54,7 @@ namespace C2Common
             Process application = (
 		        from p in localProcesses
 		        where p.Id != processCurrent.Id && 
-			        executingAssembly.Location.Replace( "/", "\\" ) == processCurrent.MainModule.FileName select p
+			        executingAssembly.Location.Replace( "/", "\\" ) == p.MainModule.FileName select p
                 ).FirstOrDefault();
 
 	        return application;
@@ -62,10 +62,12 @@ namespace C2Common
 
         public static bool IsOwnInstance( Process instance )
         {
-	        string owner = GetProcessOwner( instance ).ToLower();
+	        // An owner that cannot be read counts as empty.
+	        string owner = ( GetProcessOwner( instance ) ?? string.Empty ).ToLower();
 
+	        // The current name is DOMAIN\user and the owner is the user name alone.
 	        string currentUser = WindowsIdentity.GetCurrent().Name.ToLower();
-	        if ( owner.Trim().Length>0 && !currentUser.Contains( owner ) )
+	        if ( owner.Trim().Length>0 && !currentUser.EndsWith( "\\" + owner ) )
 		        return false;
 
 	        return true;
@@ -75,12 +77,16 @@ namespace C2Common
         {
 	        string owner = string.Empty;
 	        ObjectQuery query = new ObjectQuery(string.Format("Select * From Win32_Process where ProcessID='{0}'", instance.Id));
-	        ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
-	        foreach (ManagementObject image in searcher.Get())
+	        using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(query))
+	        using (ManagementObjectCollection images = searcher.Get())
 	        {
-		        string[] owners = new string[2];
-		        image.InvokeMethod("GetOwner", (object[])owners);
-		        owner = owners[0];
+		        foreach (ManagementObject image in images)
+		        {
+			        string[] owners = new string[2];
+			        image.InvokeMethod("GetOwner", (object[])owners);
+			        owner = owners[0];
+			        image.Dispose();
+		        }
 	        }
 
 	        return owner;

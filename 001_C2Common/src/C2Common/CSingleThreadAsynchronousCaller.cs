@@ -43,7 +43,9 @@ namespace C2Common
 					Thread.Sleep( 10 );
 				}
 			}
-			catch ( ThreadAbortException )
+			// An action that throws ends the worker as a timeout does: the call and every later
+			// one return false.
+			catch ( Exception )
 			{
 				m_bAlive = false;
 			}
@@ -61,8 +63,10 @@ namespace C2Common
 
 			DateTime now = DateTime.Now;
 			m_param = param;
-			m_currentAction = action;
+			// The flag is raised before the worker can see the action, so a quick action cannot
+			// clear it before it is set.
 			m_bActionInProgress = true;
+			m_currentAction = action;
 
 			while ( m_bActionInProgress )
 			{

@@ -58,11 +58,15 @@ namespace C2Common
 
         public static byte[] GetAsArray(this Stream streamSource)
         {
-            // Seekable streams are sized from Length; others are buffered through a MemoryStream.
+            // Both kinds give what lies from the current position to the end. Seekable streams are
+            // sized from Length and read until full, as a read may return less than asked;
+            // others are buffered through a MemoryStream.
             if (streamSource.CanSeek)
             {
-                byte[] data = new byte[streamSource.Length];
-                streamSource.Read(data, 0, (int)streamSource.Length);
+                byte[] data = new byte[streamSource.Length - streamSource.Position];
+                int iRead, iTotal = 0;
+                while (iTotal < data.Length && (iRead = streamSource.Read(data, iTotal, data.Length - iTotal)) > 0)
+                    iTotal += iRead;
                 return data;
             }
             using (MemoryStream memoryStream = new MemoryStream())

@@ -67,11 +67,12 @@ namespace C2Common.AD
 			{
 				return m_strValue;
 			}
-			// Setting Value does not re-parse it, so Contains, Equals and ToCanonicalName keep
-			// using the old parse.
+			// Setting Value parses it again, so Contains, Equals and ToCanonicalName use the new
+			// name.
 			set
 			{
 				m_strValue = value;
+				m_parsedValue = value == null ? null : CDistingushedNameParser.Proceed( value );
 			}
 		}
 

@@ -31,13 +31,15 @@ namespace C2Common.AD
 
 			List< string > arrParts = new List< string >();
 			string strPart = "";
+			// True right after a backslash that is not itself escaped.
+			bool bEscaped = false;
 			for( int i = 0; i < strDistinguishedName.Length; i++ )
 			{
 				if( strDistinguishedName[ i ] == m_cSeparator )
 				{
 					// The backslash stays in the part, so "a\,b" keeps its escape in the value. A
-					// comma after an escaped backslash ("\\,") is also treated as escaped.
-					if( i > 0 && strDistinguishedName[ i - 1 ] == '\\' )
+					// comma after an escaped backslash ("\\,") separates.
+					if( bEscaped )
 					{
 						//comma is here special - it should be added
 					}
@@ -49,6 +51,7 @@ namespace C2Common.AD
 						continue;
 					}
 				}
+				bEscaped = !bEscaped && strDistinguishedName[ i ] == '\\';
 				strPart += strDistinguishedName[ i ];
 			}
 			// The last part is not trimmed here; the key and value trimming below covers it.

@@ -11,6 +11,10 @@ namespace C2Common.AD
 	public class CEntriesTreeWalker : IDisposable
 	{
         private DirectoryEntry m_entryRoot;
+        /// <summary>
+        /// The DNs met so far in this walk.
+        /// </summary>
+        private HashSet<string> m_visited;
 
         #region constructors
 		public CEntriesTreeWalker(DirectoryEntry entryRoot)
@@ -22,12 +26,13 @@ namespace C2Common.AD
 
         public void Proceed(Function<DirectoryEntry, bool> callback)
         {
+            m_visited = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             TraverseEntry(m_entryRoot, callback);
         }
 
         /// <summary>
-        /// Returns false as soon as the callback returns false, which stops the whole walk. Nested
-        /// groups that contain each other are not detected and recurse without end.
+        /// Returns false as soon as the callback returns false, which stops the whole walk. An
+        /// entry met again through nested groups is not walked a second time.
         /// </summary>
         private bool TraverseEntry(DirectoryEntry entry, Function<DirectoryEntry, bool> callback)
         {
@@ -44,16 +49,23 @@ namespace C2Common.AD
 
 
             CDirectoryEntry entry2 = new CDirectoryEntry(entry);
+            m_visited.Add(entry2.GetPropertyValueSimple<string>(EnumLdapPropertyNames.distinguishedName));
             // group has children
 		    IEnumerable<string> members = entry2.GetPropertyValues<string>(EnumLdapPropertyNames.member);
 		    foreach (string member in members)
 		    {
-                // Child entries made here are never disposed; only the root is disposed by
-                // Dispose.
-                DirectoryEntry childEntry = new DirectoryEntry("GC://" + member);
-                if (!TraverseEntry(childEntry, callback))
+                if (!m_visited.Add(member))
                 {
-                    return false;
+                    continue;
+                }
+                // Child entries made here are disposed once walked; the root is disposed by
+                // Dispose.
+                using (DirectoryEntry childEntry = new DirectoryEntry("GC://" + member))
+                {
+                    if (!TraverseEntry(childEntry, callback))
+                    {
+                        return false;
+                    }
                 }
             }
 

@@ -171,8 +171,7 @@ namespace C2Common.AD
             }
             m_loopProtectionBuffer.Add(strOrganizationalUnitDN);
             string path = "LDAP://" + strOrganizationalUnitDN;
-            DirectoryEntry entry = new DirectoryEntry(path);
-
+            using (DirectoryEntry entry = new DirectoryEntry(path))
             using (DirectorySearcher searcher = new DirectorySearcher(entry))
             {
                 searcher.SearchScope = SearchScope.Subtree;

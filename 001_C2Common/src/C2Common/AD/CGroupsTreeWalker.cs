@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.DirectoryServices.AccountManagement;
+using System.Security.Principal;
 
 namespace C2Common.AD
 {
@@ -10,6 +12,10 @@ namespace C2Common.AD
     public class CGroupsTreeWalker : IDisposable
     {
         private GroupPrincipal m_entryRoot;
+        /// <summary>
+        /// The groups met so far in this walk.
+        /// </summary>
+        private HashSet<SecurityIdentifier> m_visited;
 
         public CGroupsTreeWalker(GroupPrincipal entryRoot)
         {
@@ -18,6 +24,7 @@ namespace C2Common.AD
 
         public void Proceed(Action<CGroupsTreeWalkerEventArgs> callback)
         {
+            m_visited = new HashSet<SecurityIdentifier>();
             TraverseGroup(m_entryRoot, callback);
         }
 
@@ -30,8 +37,11 @@ namespace C2Common.AD
             if (group == null)
                 return true;
 
-            // false means direct members only; nesting is followed here by recursion. A group that
-            // contains itself through a cycle is not tracked and would recurse again.
+            // A group met again through nested membership is not walked a second time.
+            if (!m_visited.Add(group.Sid))
+                return true;
+
+            // false means direct members only; nesting is followed here by recursion.
             using (PrincipalSearchResult<Principal> members = group.GetMembers(false) )
             {
                 if (callback != null)

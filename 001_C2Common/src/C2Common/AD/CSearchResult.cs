@@ -24,7 +24,8 @@ namespace C2Common.AD
 
         /// <summary>
         /// Returns default(T) when the attribute is absent or has no values. With several values
-        /// only the first is converted. Convert.ChangeType throws if the value cannot be converted.
+        /// only the first is converted. A value that already is a T is returned as it is; else
+        /// Convert.ChangeType throws if the value cannot be converted.
         /// </summary>
         public T GetPropertyValue<T>(EnumLdapPropertyNames propertyName)
         {
@@ -38,7 +39,7 @@ namespace C2Common.AD
             if ((null == collection) || (collection.Count < 1))
                 return default(T);
 
-            return (T)Convert.ChangeType(collection[0], typeof(T));
+            return collection[0] is T ? (T)collection[0] : (T)Convert.ChangeType(collection[0], typeof(T));
         }
 
 
@@ -63,7 +64,7 @@ namespace C2Common.AD
 
             for (int i = 0; i < collection.Count; ++i)
 			{
-			    T elem = (T)Convert.ChangeType(collection[i], typeof(T));
+			    T elem = collection[i] is T ? (T)collection[i] : (T)Convert.ChangeType(collection[i], typeof(T));
 
                 if (null != elem)
                     listResults.Add(elem);

@@ -274,7 +274,7 @@ namespace C2Common.Crypt
                 if (context.Context is ISerializationContext && !(context.Context as ISerializationContext).IsEncrypted() && !string.IsNullOrEmpty(strNonEncryptedSerializedName))
                 {
                     // do not encrypt, just add element in plain text non-encrypted name
-                    info.AddValue(strNonEncryptedSerializedName, oValue.ToString());
+                    info.AddValue(strNonEncryptedSerializedName, oValue == null ? null : oValue.ToString());
                 }
                 else
                 {
@@ -301,9 +301,8 @@ namespace C2Common.Crypt
 
                     if (field.FieldType == typeof(string))
                     {
-                        // A null string field throws here, so serialized string fields must not be
-                        // null.
-                        info.AddValue(strSerializedName, oValue.ToString());
+                        // A null string field is stored as null.
+                        info.AddValue(strSerializedName, (string)oValue);
                     }
                     else
                     {
@@ -453,16 +452,16 @@ namespace C2Common.Crypt
             // the compare.
             bool bIgnoreCase = this.m_bIgnoreCase;
             m_bIgnoreCase = false;
-            // Any object that is not a C2EncryptedString throws InvalidCastException here.
-            bool bRes = this == (C2EncryptedString)o;
+            // Any object that is not a C2EncryptedString compares as not equal.
+            bool bRes = this == (o as C2EncryptedString);
             m_bIgnoreCase = bIgnoreCase;
             return bRes;
         }
 
         public override int GetHashCode()
         {
-            // A null Text throws here.
-            return m_text.GetHashCode();
+            // A null Text hashes as 0.
+            return m_text == null ? 0 : m_text.GetHashCode();
         }
 
         public int CompareTo(object obj)
@@ -478,9 +477,8 @@ namespace C2Common.Crypt
                     return +1;
                 }
             }
-            // A null Text with a non-null argument throws; a null argument sorts after any
-            // non-null text.
-            return this.Text.CompareTo(((C2EncryptedString)obj).Text);
+            // A null Text sorts before any non-null text, as a null argument sorts after it.
+            return string.Compare(this.Text, ((C2EncryptedString)obj).Text);
         }
     }
     #endregion // Simple support for tranparent encryption of string data fields

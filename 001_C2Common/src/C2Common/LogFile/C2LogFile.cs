@@ -97,8 +97,8 @@ namespace C2Common.LogFile
 		/// <returns></returns>
 		public virtual bool Open( bool bTruncate )
 		{
-			// If the same file is already held open, it returns early so a second writer is not
-			// created on top of the first.
+			// If this instance already holds the file open, it returns early so a second writer is
+			// not created on top of the first.
 			lock( m_objectLock )
 			{
 				if( m_file != null && IsOpen( m_file.FullName ) )
@@ -150,9 +150,12 @@ namespace C2Common.LogFile
 		{
 			// The writer field is kept after Close, so a later log call hits a closed writer and
 			// that exception is swallowed.
-			if( m_FileWriter != null )
+			lock( m_objectLock )
 			{
-				m_FileWriter.Close();
+				if( m_FileWriter != null )
+				{
+					m_FileWriter.Close();
+				}
 			}
 		}
 
@@ -289,7 +292,7 @@ namespace C2Common.LogFile
 		}
 
 		/// <summary>
-		/// returns true if file is opened
+		/// returns true if file is opened: this instance holds a writer and the file is locked
 		/// </summary>
 		/// <param name="file"></param>
 		/// <returns></returns>
@@ -300,7 +303,7 @@ namespace C2Common.LogFile
 				try
 				{
 					FileStream oFileStream; 
-					if( !File.Exists( file ) )
+					if( !File.Exists( file ) || m_FileWriter == null )
 						return false;
 
 					// A writer holding the file refuses a second open for writing.

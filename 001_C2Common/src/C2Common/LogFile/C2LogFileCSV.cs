@@ -126,6 +126,8 @@ namespace C2Common.LogFile
                 // writer holds is opened again.
                 if (m_file != null && IsOpen(m_file.FullName))
                 {
+                    // As a reopen does, this clears the error flag of an earlier failed write.
+                    m_bErrorsOccured = false;
                     return; // opened already don't repeat it
                 }
 
@@ -321,9 +323,12 @@ namespace C2Common.LogFile
         {
             // The writer is closed but its reference is kept. IsOpen will still see it as
             // non-null.
-            if (m_FileWriter != null)
+            lock (m_objectLock)
             {
-                m_FileWriter.Close();
+                if (m_FileWriter != null)
+                {
+                    m_FileWriter.Close();
+                }
             }
         }
 

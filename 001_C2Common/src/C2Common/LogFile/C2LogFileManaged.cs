@@ -181,10 +181,11 @@ namespace C2Common.LogFile
 					{
 						m_FileWriter = m_file.AppendText();
 					}
-					catch
+					catch( Exception ex )
 					{
-						// On failure the error flag is not set and the writer is left closed, so
-						// later writes fail silently.
+						// As in Open, the failure sets the error flag and keeps its message.
+						m_bErrorsOccured = true;
+						m_strLastError = ex.Message;
 						return false;
 					}
 

@@ -100,7 +100,7 @@ namespace C2Common.LogFile
 
         /// <summary>
         /// A format failure, such as too few arguments for the placeholders, is swallowed and the
-        /// entry is returned unchanged, keeping its previous message and type.
+        /// entry takes the unformatted text, with this method's type.
         /// </summary>
         public virtual CLogEntryT<TLogEntry> InfoMessageV(string strFormat, params string[] aParams)
         {
@@ -110,6 +110,7 @@ namespace C2Common.LogFile
             }
             catch
             {
+                this.InfoMessage(strFormat);
             }
 
             return this;
@@ -132,6 +133,7 @@ namespace C2Common.LogFile
             }
             catch
             {
+                this.WarningMessage(strFormat);
             }
 
             return this;
@@ -154,6 +156,7 @@ namespace C2Common.LogFile
             }
             catch
             {
+                this.ErrorMessage(strFormat);
             }
             
             return this;

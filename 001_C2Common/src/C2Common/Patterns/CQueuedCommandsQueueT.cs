@@ -42,8 +42,8 @@ namespace C2Common.Patterns
 				if ( m_data.Count < 1 )
 					return default( T );
 
-				item = m_data.Last.Value;
-				m_data.RemoveLast();				
+				item = m_data.First.Value;
+				m_data.RemoveFirst();				
 			}
 
 			return item;
