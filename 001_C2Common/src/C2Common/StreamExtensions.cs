@@ -64,9 +64,13 @@ namespace C2Common
             if (streamSource.CanSeek)
             {
                 byte[] data = new byte[streamSource.Length - streamSource.Position];
-                int iRead, iTotal = 0;
-                while (iTotal < data.Length && (iRead = streamSource.Read(data, iTotal, data.Length - iTotal)) > 0)
+                int iTotal = 0;
+                int iRead = streamSource.Read(data, 0, data.Length);
+                while (iRead > 0)
+                {
                     iTotal += iRead;
+                    iRead = streamSource.Read(data, iTotal, data.Length - iTotal);
+                }
                 return data;
             }
             using (MemoryStream memoryStream = new MemoryStream())
