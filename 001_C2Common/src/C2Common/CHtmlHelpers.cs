@@ -219,20 +219,20 @@ namespace C2Common
         /// </summary>
         public static IList<string> ExtractAllImagesPath(string strHtml)
         {
-            IList<string> retDictionary = new List<string>();
+            IList<string> retList = new List<string>();
             // Only double-quoted src values are found, on any tag, not just img. The lookbehind
             // and lookahead keep the quotes out of the match value.
             string regexImgSrc = @"(?<=src\s*=\s*"")[^""]*?(?="")";
             Regex rx = new Regex(regexImgSrc, RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);  //匹配img的Src的相对路径
             MatchCollection mc = rx.Matches(strHtml);
             if (null == mc || mc.Count == 0)
-                return retDictionary;
+                return retList;
 
             foreach (Match m in mc)
             {
-                retDictionary.Add(m.Value);
+                retList.Add(m.Value);
             }
-            return retDictionary;
+            return retList;
         }
 
         /// <summary>

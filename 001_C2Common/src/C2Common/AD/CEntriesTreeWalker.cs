@@ -48,10 +48,10 @@ namespace C2Common.AD
             }
 
 
-            CDirectoryEntry entry2 = new CDirectoryEntry(entry);
-            m_visited.Add(entry2.GetPropertyValueSimple<string>(EnumLdapPropertyNames.distinguishedName));
+            CDirectoryEntry entryWrapper = new CDirectoryEntry(entry);
+            m_visited.Add(entryWrapper.GetPropertyValueSimple<string>(EnumLdapPropertyNames.distinguishedName));
             // group has children
-		    IEnumerable<string> members = entry2.GetPropertyValues<string>(EnumLdapPropertyNames.member);
+		    IEnumerable<string> members = entryWrapper.GetPropertyValues<string>(EnumLdapPropertyNames.member);
 		    foreach (string member in members)
 		    {
                 if (!m_visited.Add(member))

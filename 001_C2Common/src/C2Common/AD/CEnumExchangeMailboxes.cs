@@ -6,7 +6,7 @@ using System.Security.Principal;
 
 namespace C2Common.AD
 {
-	#region class CEnumMailboxes
+	#region class CEnumExchangeMailboxes
 	/// <summary>
 	/// Gathers descriptors of enabled, mail-enabled users from the whole domain, a group or an OU
 	/// into this list.
@@ -134,19 +134,19 @@ namespace C2Common.AD
 						strPath = result.Path;
 						if (!String.IsNullOrEmpty(strPath))
 						{
-							ResultPropertyValueCollection objP = result.Properties["objectCategory"];
-							if (objP.Count > 0)
+							ResultPropertyValueCollection categoryValues = result.Properties["objectCategory"];
+							if (categoryValues.Count > 0)
 							{
-								string strObjectCategory = objP[0] as string;
+								string strObjectCategory = categoryValues[0] as string;
 								// Nested groups are followed recursively; anything else found here
 								// is a person with mail.
 								if (strObjectCategory.StartsWith("CN=Group"))
 								{
 									// this is group
-									ResultPropertyValueCollection zzz = result.Properties["distinguishedName"];
-									if (zzz.Count > 0)
+									ResultPropertyValueCollection dnValues = result.Properties["distinguishedName"];
+									if (dnValues.Count > 0)
 									{
-										string strSubGroupDN = zzz[0] as string;
+										string strSubGroupDN = dnValues[0] as string;
 										ProceedGroup(strSubGroupDN);
 									}
 								}
@@ -196,17 +196,17 @@ namespace C2Common.AD
                         strPath = result.Path;
                         if (!String.IsNullOrEmpty(strPath))
                         {
-                            ResultPropertyValueCollection objP = result.Properties["objectCategory"];
-                            if (objP.Count > 0)
+                            ResultPropertyValueCollection categoryValues = result.Properties["objectCategory"];
+                            if (categoryValues.Count > 0)
                             {
-                                string strObjectCategory = objP[0] as string;
+                                string strObjectCategory = categoryValues[0] as string;
                                 if (strObjectCategory.StartsWith("CN=Group"))
                                 {
                                     // this is group
-                                    ResultPropertyValueCollection zzz = result.Properties["distinguishedName"];
-                                    if (zzz.Count > 0)
+                                    ResultPropertyValueCollection dnValues = result.Properties["distinguishedName"];
+                                    if (dnValues.Count > 0)
                                     {
-                                        string strSubGroupDN = zzz[0] as string;
+                                        string strSubGroupDN = dnValues[0] as string;
                                         ProceedGroup(strSubGroupDN);
                                     }
                                 }
@@ -346,6 +346,6 @@ namespace C2Common.AD
 
 		#endregion
 	}
-	#endregion //class CEnumMailboxes
+	#endregion //class CEnumExchangeMailboxes
 
 }

@@ -14,40 +14,40 @@ namespace C2Common.Crypt
     public class C2EncryptedAttribute : Attribute
 	{
         private string m_strCustomName;
-        private string m_stCustomNotEncryptedName;
+        private string m_strCustomNotEncryptedName;
         private bool m_bEncrypted;
 
         public C2EncryptedAttribute()
         {
             m_strCustomName = null;
-            m_stCustomNotEncryptedName = null;
+            m_strCustomNotEncryptedName = null;
             m_bEncrypted = true;
         }
 
         public C2EncryptedAttribute(string strCustomName)
         {
             m_strCustomName = strCustomName;
-            m_stCustomNotEncryptedName = null;
+            m_strCustomNotEncryptedName = null;
             m_bEncrypted = true;
         }
 
         public C2EncryptedAttribute(string strCustomName, string strCustomNotEncryptedName)
         {
             m_strCustomName = strCustomName;
-            m_stCustomNotEncryptedName = strCustomNotEncryptedName;
+            m_strCustomNotEncryptedName = strCustomNotEncryptedName;
             m_bEncrypted = true;
         }
         public C2EncryptedAttribute(string strCustomName, string strCustomNotEncryptedName, bool bEncrypted)
         {
             m_strCustomName = strCustomName;
-            m_stCustomNotEncryptedName = strCustomNotEncryptedName;
+            m_strCustomNotEncryptedName = strCustomNotEncryptedName;
             m_bEncrypted = bEncrypted;
         }
 
         public C2EncryptedAttribute(string strCustomName, bool bEncrypted)
         {
             m_strCustomName = strCustomName;
-            m_stCustomNotEncryptedName = null;
+            m_strCustomNotEncryptedName = null;
             m_bEncrypted = bEncrypted;
         }
 
@@ -57,7 +57,7 @@ namespace C2Common.Crypt
         }
         public string CustomNotEncryptedName
         {
-            get { return m_stCustomNotEncryptedName; }
+            get { return m_strCustomNotEncryptedName; }
         }
         public bool Encrypted
         {

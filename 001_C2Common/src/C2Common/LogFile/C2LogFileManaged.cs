@@ -149,8 +149,8 @@ namespace C2Common.LogFile
 				{
 					// For example, on 5 March 2024 this is "2024.03.05", which matches the date
 					// part of GenerateFileName.
-					string strUrrentDataPrefix = string.Format( "{0}.{1:00}.{2:00}", DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day );
-					if( m_strLogFilePath.IndexOf( strUrrentDataPrefix ) == -1 )
+					string strCurrentDatePrefix = string.Format( "{0}.{1:00}.{2:00}", DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day );
+					if( m_strLogFilePath.IndexOf( strCurrentDatePrefix ) == -1 )
 					{
 						//log file is ok but it does not have actual date - time to close and create new file
 						bClose = true;
