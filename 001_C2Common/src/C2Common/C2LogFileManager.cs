@@ -225,12 +225,11 @@ namespace C2Common
         /// </summary>
         public virtual string GenerateFileName (DateTime dtToday, long nSuffix)
         {
-            string strFileName = string.Format(
+            return string.Format(
                 "{0}.{1:00}.{2:00}_{3:00000}.{4}",
                 dtToday.Year, dtToday.Month, dtToday.Day,
                 nSuffix,
                 m_strLogFileExtension);
-            return strFileName;
         }
 
 

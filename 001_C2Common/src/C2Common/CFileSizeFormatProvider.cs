@@ -13,7 +13,7 @@ namespace C2Common
         /// </summary>
         private const string fileSizeFormat = "fs";
 
-        public const decimal OneKiloByte = (decimal)1024;
+        public const decimal OneKiloByte = 1024m;
         public const decimal OneMegaByte = OneKiloByte * OneKiloByte;
         public const decimal OneGigaByte = OneKiloByte * OneMegaByte;
 
@@ -90,7 +90,7 @@ namespace C2Common
 
             // With "fs3" the precision is "3". With a bare "fs" it is empty and the default of 2
             // applies.
-            string precision = format.Substring(2);
+            string precision = format.Substring(fileSizeFormat.Length);
             if (String.IsNullOrEmpty(precision)) precision = "2";
             if (!m_bAddUnitTextSuffix)
                 suffix = "";

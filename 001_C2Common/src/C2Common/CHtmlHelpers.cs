@@ -202,7 +202,7 @@ namespace C2Common
                     bufSb.Append(chrText);
                 else
                 {
-                    int iCodeChar = char.IsSurrogatePair(strHtml, i) ? char.ConvertToUtf32(strHtml, i++) : (int)chrText;
+                    int iCodeChar = char.IsSurrogatePair(strHtml, i) ? char.ConvertToUtf32(strHtml, i++) : chrText;
                     if (bHexHtmlEntities)
                         bufSb.AppendFormat("&#x{0};", iCodeChar.ToString("X"));
                     else
@@ -283,8 +283,7 @@ namespace C2Common
                 // folder as rooted. Trimming again on each pass leaves the value unchanged after
                 // the first time.
                 strRelativePath = strRelativePath.Trim('\\', '/');
-                string strNewPath;
-                strNewPath = Path.Combine(strRelativePath, strFileName);
+                string strNewPath = Path.Combine(strRelativePath, strFileName);
                 // Only the matched attribute is replaced, so a path that is already rewritten or
                 // that holds this one is left alone.
                 strHtml = strHtml.Remove(m.Index + iShift, m.Length).Insert(m.Index + iShift, strNewPath);
@@ -316,8 +315,7 @@ namespace C2Common
                 }
                 // strBaseUrl is taken as a file path, and its directory part is used as the base.
                 string strBasePath = Path.GetDirectoryName(strBaseUrl);
-                string strRelativePath = strSrc;
-                string strAbsolutePath = Path.Combine(strBasePath, strRelativePath);
+                string strAbsolutePath = Path.Combine(strBasePath, strSrc);
                 strHtml = strHtml.Remove(m.Index + iShift, m.Length).Insert(m.Index + iShift, strAbsolutePath);
                 iShift += strAbsolutePath.Length - m.Length;
             }

@@ -48,9 +48,7 @@ namespace C2Common
             if (aOther.Length != m_data.Length)
                 return false;
 
-            bool bEqual = m_data.SequenceEqual(aOther);
-
-            return (bEqual);
+            return m_data.SequenceEqual(aOther);
         }
 
         public byte[] Value

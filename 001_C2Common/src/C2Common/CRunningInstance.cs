@@ -83,7 +83,7 @@ namespace C2Common
 		        foreach (ManagementObject image in images)
 		        {
 			        string[] owners = new string[2];
-			        image.InvokeMethod("GetOwner", (object[])owners);
+			        image.InvokeMethod("GetOwner", owners);
 			        owner = owners[0];
 			        image.Dispose();
 		        }

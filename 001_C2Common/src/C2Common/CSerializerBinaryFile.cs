@@ -49,8 +49,7 @@ namespace C2Common
 		
 		protected static T DeserializeObjectAction( BinaryFormatter formatter, FileStream file, CArchiveVersionInfo version )
 		{
-			T obj = formatter.Deserialize( file ) as T;
-			return obj;
+			return formatter.Deserialize( file ) as T;
 		}
 		
 		public static T DeserializeSafe( string strFilePath, Function<BinaryFormatter, FileStream, CArchiveVersionInfo, T> functionObjectDeserializer  )

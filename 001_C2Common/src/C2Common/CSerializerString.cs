@@ -50,8 +50,7 @@ namespace C2Common
 
 				BinaryFormatter formatter = new BinaryFormatter(null, new StreamingContext(StreamingContextStates.File, null));
 				formatter.AssemblyFormat = FormatterAssemblyStyle.Simple;
-				T obj = formatter.Deserialize(memStream) as T;
-				return obj;
+				return formatter.Deserialize(memStream) as T;
 			}
 		}
 

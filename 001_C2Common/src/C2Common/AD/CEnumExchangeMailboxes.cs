@@ -246,8 +246,7 @@ namespace C2Common.AD
 			{
 				return strInput;
 			}
-            string strRes = strInput.Substring(iIndex);
-			return strRes;
+			return strInput.Substring(iIndex);
 		}
 
 		/// <summary>

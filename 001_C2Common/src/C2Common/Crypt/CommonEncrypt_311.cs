@@ -334,9 +334,8 @@ namespace C2Common.Crypt
             // the same value.
             using (C2AesCodec codec = new C2AesCodec(CInternalConfig.Config1(), strEncInitVector))
             {
-                string strDecrypted = codec.Decrypt(strEncrypted);
-                return strDecrypted;
-            };
+                return codec.Decrypt(strEncrypted);
+            }
         }
 
         private string Encrypt(string strDecrypted, string strEncInitVector)
@@ -347,9 +346,8 @@ namespace C2Common.Crypt
             }
             using (C2AesCodec codec = new C2AesCodec(CInternalConfig.Config1(), strEncInitVector))
             {
-                string strEncrypted = codec.Encrypt(strDecrypted);
-                return strEncrypted;
-            };
+                return codec.Encrypt(strDecrypted);
+            }
         }
 
 

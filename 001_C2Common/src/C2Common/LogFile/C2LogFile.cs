@@ -243,9 +243,7 @@ namespace C2Common.LogFile
 		/// </summary>
 		protected virtual string AdjustStringLine( string strLine )
 		{
-			string strNewLine = strLine.Replace( "\r", "" );
-			strLine = strNewLine.Replace( "\n", "" );
-			return strLine;
+			return strLine.Replace( "\r", "" ).Replace( "\n", "" );
 		}
 
 		/// <summary>

@@ -211,8 +211,7 @@ namespace C2Common.LogFile
 		}
 		public virtual string GenerateFileName( DateTime dtToday, long nSuffix )
 		{
-			string strFileName = string.Format( "{0}.{1:00}.{2:00}_{3:00000}.{4}", dtToday.Year, dtToday.Month, dtToday.Day, nSuffix, m_strLogFileExtension );
-			return strFileName;
+			return string.Format( "{0}.{1:00}.{2:00}_{3:00000}.{4}", dtToday.Year, dtToday.Month, dtToday.Day, nSuffix, m_strLogFileExtension );
 		}
 
 		public virtual bool ParseFileName( string strFileName, ref int nYear, ref int nMonth, ref int nDay, ref int nSuffix )

@@ -58,9 +58,7 @@ namespace C2Common.Patterns
                 return null;
             }
 
-            object value = info.GetValue(parentObject, null);
-
-            return value;
+            return info.GetValue(parentObject, null);
 		}
 		#endregion
 
