@@ -299,15 +299,8 @@ namespace C2Common.Crypt
                         }
                     }
 
-                    if (field.FieldType == typeof(string))
-                    {
-                        // A null string field is stored as null.
-                        info.AddValue(strSerializedName, (string)oValue);
-                    }
-                    else
-                    {
-                        info.AddValue(strSerializedName, oValue);
-                    }
+                    // A null string field is stored as null.
+                    info.AddValue(strSerializedName, oValue);
                 }
             }
         }
